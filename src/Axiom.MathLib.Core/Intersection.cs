@@ -1,0 +1,10 @@
+namespace Axiom.MathLib
+{
+	public enum Intersection
+	{
+		None,
+		Contained,
+		Contains,
+		Partial
+	}
+}

@@ -1,0 +1,9 @@
+namespace Axiom.MathLib
+{
+	public enum PlaneSide
+	{
+		None,
+		Positive,
+		Negative
+	}
+}
