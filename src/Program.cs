@@ -1,6 +1,6 @@
 using System;
 using System.Windows.Forms;
-using bridaNo.Gui;
+using BridaNo;
 
 namespace bridaNo
 {
@@ -14,7 +14,7 @@ namespace bridaNo
         {
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
-            Application.Run(new MainWindow());
+            Application.Run(new MainForm());
         }
     }
 }

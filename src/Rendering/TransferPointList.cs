@@ -210,6 +210,22 @@ namespace BridaNo
 		}
 
 		/// <summary>
+		/// Diese Methode berechnet die Punkte der Transferfunktion
+		/// in Koordinaten der Malfläche (wie TransferPoint.PaintTP).
+		/// </summary>
+		private Point[] CalcPoints()
+		{
+			Point[] pt = new Point[_TransferPoints.Count];
+			for (int i = 0; i < pt.Length; i++)
+			{
+				TransferPoint tp = (TransferPoint) _TransferPoints.GetByIndex(i);
+				pt[i] = new Point((int) Math.Round(tp.Intensity / Config.scaleX),
+					(int) Math.Round((255 - tp.Color.A) / Config.scaleY));
+			}
+			return pt;
+		}
+
+		/// <summary>
 		/// Diese Methode zeichnet die vorhandenen Transfer-Punkte.
 		/// </summary>
 		/// <param name="dcTF">Malfläche</param>

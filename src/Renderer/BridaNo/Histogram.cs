@@ -51,6 +51,21 @@ namespace BridaNo
         }
 
 
+        //zählt einen Wert:
+        public void Inc(int value)
+        {
+            Add(value, 1);
+        }
+
+        //addiert count zum Eintrag index:
+        public void Add(int index, int count)
+        {
+            hist[index] += count;
+            if (hist[index] > maxValue)
+                maxValue = hist[index];
+        }
+
+
         //Zeichne Histogramm:
         public void Paint(Graphics dc, int width, int height, bool refresh)
         {

@@ -31,6 +31,15 @@ namespace BridaNo
 
 		}
 
+		public Camera(Vector3 pos)
+		{
+			position = initCamera = pos;
+			viewPoint = Vector3.Zero;
+			upVector = initUpVector = new Vector3(0f, 1f, 0f);
+			fieldOfView = 45f;
+			nearDistance = 1f;
+		}
+
 		public float Horizontal{
 			get {return hDegree;}
 			set { hDegree=value;}
