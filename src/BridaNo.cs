@@ -147,6 +147,29 @@ namespace BridaNo
 		
 		private bool tpExists;
 		private bool threadStatus;
+
+		public MainForm()
+		{
+			InitializeComponent();
+
+			V = new Data();
+			camera = new Camera();
+			light = new Light();
+			material = new Material();
+			volumeRenderer = new VolumeRenderer();
+			iResolutionWidth = (int) NUDWidth.Value;
+			iResolutionHeight = (int) NUDHeight.Value;
+			renderTarget = new RenderTarget(iResolutionWidth, iResolutionHeight);
+			bm = new Bitmap(1, 1);
+
+			// histogram window over the intensities 0..4095
+			tbMin.Maximum = tbMax.Maximum = 4095;
+			tbMax.Value = 4095;
+
+			MainForm_Resize(this, EventArgs.Empty);
+			// under Mono the form's Resize comes before its anchored panels are resized
+			this.Layout += new System.Windows.Forms.LayoutEventHandler(this.MainForm_Resize);
+		}
 		
 		protected override void Dispose( bool disposing )
 		{
