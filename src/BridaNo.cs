@@ -2114,21 +2114,28 @@ namespace BridaNo
 		private void RenderVolume()
 		{
 			threadStatus = true;
+			// controls are touched on the UI thread only; BeginInvoke, as Stop joins this thread
+			BeginInvoke((MethodInvoker) delegate {
 			btRender.Enabled = false;
 			btStopRender.Enabled = true;
+			});
 
 			renderTarget.SetResolution(iResolutionWidth,iResolutionHeight);
-			statusBarPanel2.Text = "Start Render Process!";
+			BeginInvoke((MethodInvoker) delegate { statusBarPanel2.Text = "Start Render Process!"; });
 			if (volumeRenderer.Render(progressBar1)) {
+				BeginInvoke((MethodInvoker) delegate {
 				rbXY.Checked = rbYZ.Checked = rbXZ.Checked = false;
 				panelDraw.Hide();
 				panel3D.Show();
 				panel3D.Refresh();
+				});
 			} else {
-				statusBarPanel2.Text = "Error in Render Process!";
+				BeginInvoke((MethodInvoker) delegate { statusBarPanel2.Text = "Error in Render Process!"; });
 			}
+			BeginInvoke((MethodInvoker) delegate {
 			btStopRender.Enabled = false;
 			btRender.Enabled = true;
+			});
 			if (renderThread.ThreadState == ThreadState.Running) {
 				try
 				{
@@ -2137,10 +2144,12 @@ namespace BridaNo
 				}
 				catch (ThreadAbortException exc2)
 				{
-					statusBarPanel2.Text = "Active Render Volume Thread: "+exc2.Message;
 					threadStatus = false;
+					BeginInvoke((MethodInvoker) delegate {
+					statusBarPanel2.Text = "Active Render Volume Thread: "+exc2.Message;
 					statusBarPanel2.Text = "Volume Resolution (w,h): ("+renderTarget.Width+", "+renderTarget.Height +
 						") Viewing Position "+camera.Position.ToString();
+					});
 				}
 			}
 		}

@@ -337,9 +337,12 @@ namespace BridaNo
 			if(light.Use)
 				shading.Initialize(shadingType, light, material, camera, depth_factor1, depth_factor2, depth_cueing);
 
+			// the progress bar is set on the UI thread
+			pb.BeginInvoke((MethodInvoker) delegate {
 			pb.Visible = true;
 			pb.Minimum = 0;
 			pb.Maximum = renderTarget.Height;
+			});
 
 			for(int y=0; y<renderTarget.Height; y++) 
 			{
@@ -363,10 +366,10 @@ namespace BridaNo
 						renderTarget.SetPixel(x, y, color);
 
 				} // end for x
-				pb.Value = y;
+				pb.BeginInvoke(new Action<int>(delegate(int row) { pb.Value = row; }), y);
 			} // end for y
 
-			pb.Visible = false;
+			pb.BeginInvoke((MethodInvoker) delegate { pb.Visible = false; });
 			inUse = false;
 			renderTarget.InUse = false;
 
