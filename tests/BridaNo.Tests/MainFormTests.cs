@@ -18,7 +18,7 @@ namespace BridaNo.Tests
 			{
 				Assert.Equal(new[] { "&File", "S&lice Options", "Ren&der Options", "Fil&ter Options", "&Viewing", "& Resolution", "&Shading", "&Classification" },
 					new[] { 0, 1, 2, 3, 4, 5, 6, 7 }.Select(i => form.Menu.MenuItems[i].Text));
-				Assert.Equal("load data from menu: File --> Open Dataset", ((StatusBar) Find<StatusBar>(form, "statusBar1")).Panels[0].Text);
+				Assert.Equal("load data from menu: File --> Open Dataset", Find<StatusBar>(form, "statusBar1").Panels[0].Text);
 
 				TrackBar tbMin = Find<TrackBar>(form, "tbMin");
 				TrackBar tbMax = Find<TrackBar>(form, "tbMax");
@@ -39,6 +39,23 @@ namespace BridaNo.Tests
 				Panel panelHist = Find<Panel>(form, "panelHist");
 				Assert.Equal(4095.0 / panelHist.Width, Config.scaleX);
 				Assert.Equal(255.0 / panelHist.Height, Config.scaleY);
+			}
+		}
+
+		[Fact]
+		public void OptionFieldsReportTextThatIsNoNumberAndPutBackValuesOutOfRange()
+		{
+			using (MainForm form = new MainForm())
+			{
+				StatusBar statusBar = Find<StatusBar>(form, "statusBar1");
+				TextBox tbStepSize = Find<TextBox>(form, "tbStepSize");
+
+				tbStepSize.Text = "fast";
+				Assert.StartsWith("Sie haben keinen gültigen Wert eingegeben (0, 1)!", statusBar.Panels[0].Text);
+
+				// back to the renderer's step size
+				tbStepSize.Text = "5";
+				Assert.Equal("" + 0.01f, tbStepSize.Text);
 			}
 		}
 	}
