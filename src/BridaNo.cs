@@ -1564,7 +1564,7 @@ namespace BridaNo
 				x1 = tbMin.Value * panelHist.Width / 4095;
 				x2 = tbMax.Value * panelHist.Width / 4095;
 				if (tbMax.Value <= tbMin.Value) {
-					tbMin.Value = tbMax.Value - 1;
+					tbMin.Value = Math.Max(tbMax.Value - 1, tbMin.Minimum);
 					x1 = x2 - 1;
 				}
 				V.Histogram.Min = tbMin.Value;
@@ -1585,7 +1585,7 @@ namespace BridaNo
 				x1 = tbMin.Value * panelHist.Width / 4095;
 				x2 = tbMax.Value * panelHist.Width / 4095;
 				if (tbMin.Value >= tbMax.Value) {
-					tbMax.Value = tbMin.Value + 1;
+					tbMax.Value = Math.Min(tbMin.Value + 1, tbMax.Maximum);
 					x2 = x1 + 1;
 				}
 				V.Histogram.Min = tbMin.Value;

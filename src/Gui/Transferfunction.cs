@@ -358,7 +358,7 @@ namespace bridaNo.Gui
                 byte alpha = (byte)(255 - i);
 
                 #region Zeichen von schwarz bis zum ersten Control Point
-                for (index = 0; index < controlPoints[0].isoValue; ++index)
+                for (index = 0; index < (controlPoints.Count > 0 ? controlPoints[0].isoValue : 256); ++index)
                 {
                     tfBackgroundColor[index + 256 * i] = Color.Black;
                     tfBackgroundColor[index + 256 * i].A = alpha;
@@ -379,7 +379,7 @@ namespace bridaNo.Gui
                 #endregion
 
                 #region Zeichnet vom letzten Control Point bis 255 schwarz
-                for (index = controlPoints[controlPoints.Count - 1].isoValue + 1; index < 256; ++index)
+                for (index = (controlPoints.Count > 0 ? controlPoints[controlPoints.Count - 1].isoValue + 1 : 256); index < 256; ++index)
                 {
                     tfBackgroundColor[index + 256 * i] = Color.Black;
                     tfBackgroundColor[index + 256 * i].A = alpha;
@@ -446,7 +446,7 @@ namespace bridaNo.Gui
             float r = (float)((float)color.R / 255.0f);
             float g = (float)((float)color.G / 255.0f);
             float b = (float)((float)color.B / 255.0f);
-            float alpha = (float)((float)(255 - position.Y) / 255.0f);
+            float alpha = (float)((float)(Height - 1 - position.Y) / ((float)(Height - 1) / (float)scaleY) / 255.0f);
 
             int CPKey = getControlPointKey(position);
 

@@ -181,13 +181,13 @@ namespace BridaNo
 			Vector3 R = 2f * N.Dot(light.Direction) * N - light.Direction;
 			R.Normalize();
 
-			double cosphi = N.Dot(R);
+			double cosphi = R.Dot(-1f*camera.NVector);
  
 			if (cosphi>0) 
 			{ 
 				//the more light you want to have in Phong-Shading
 				//the smaller should be the exponent!
-				float speculareffekt = (float)System.Math.Round(System.Math.Pow(cosphi, material.Exponent)); 
+				float speculareffekt = (float)System.Math.Pow(cosphi, material.Exponent); 
 				specular[0] = material.SpecularKoeffizient * cSurface[0] * speculareffekt; 
 				specular[1] = material.SpecularKoeffizient * cSurface[1] * speculareffekt; 
 				specular[2] = material.SpecularKoeffizient * cSurface[2] * speculareffekt; 
@@ -229,7 +229,7 @@ namespace BridaNo
 			{ 
 				//the more light you want to have in Phong-Shading
 				//the smaller should be the exponent!
-				float speculareffekt = (float)System.Math.Round(System.Math.Pow(bnv, material.Exponent)); 
+				float speculareffekt = (float)System.Math.Pow(bnv, material.Exponent); 
 				specular[0] = material.SpecularKoeffizient * cSurface[0] * speculareffekt; 
 				specular[1] = material.SpecularKoeffizient * cSurface[1] * speculareffekt; 
 				specular[2] = material.SpecularKoeffizient * cSurface[2] * speculareffekt; 
@@ -288,10 +288,10 @@ namespace BridaNo
 			float l_2 = light.LightIntensity[2] / depthfactor;
 			float l_3 = light.LightIntensity[3] / depthfactor;
 
-			phong[0]  =  ambient[0] + l_0 * (diffuse[0] + specular[0]);
-			phong[1]  =  ambient[1] + l_1 * (diffuse[1] + specular[1]);
-			phong[2]  =  ambient[2] + l_2 * (diffuse[2] + specular[2]);
-			phong[3]  =  ambient[3] + l_3 * (diffuse[3] + specular[3]);
+			phong[0]  =  ambient[0] + l_0 * diffuse[0];
+			phong[1]  =  ambient[1] + l_1 * diffuse[1];
+			phong[2]  =  ambient[2] + l_2 * diffuse[2];
+			phong[3]  =  ambient[3] + l_3 * diffuse[3];
 
 			return phong;
 		}
@@ -517,7 +517,7 @@ namespace BridaNo
 			{ 
 				//the more light you want to have in Phong-Shading
 				//the smaller should be the exponent!
-				float speculareffekt = (float)System.Math.Round(System.Math.Pow(bnv, material.Exponent)); 
+				float speculareffekt = (float)System.Math.Pow(bnv, material.Exponent); 
 				specular[0] = material.SpecularKoeffizient * cSurface[0] * speculareffekt; 
 				specular[1] = material.SpecularKoeffizient * cSurface[1] * speculareffekt; 
 				specular[2] = material.SpecularKoeffizient * cSurface[2] * speculareffekt; 

@@ -176,7 +176,7 @@ namespace BridaNo
 		/// <returns>gelöschten Transfer-Punkt</returns>
 		public TransferPoint Remove(int Intensity, int Opacity)
 		{
-			if (Intensity <= 2 || Intensity >= 4093) 
+			if (Intensity <= 2 || Math.Round(Intensity * Config.scaleX) + Math.Round(2 * Config.scaleX) >= 4095) 
 				return	new TransferPoint(-1, Color.Black);								
 
 			TransferPoint tp = Exists(Intensity, Opacity);

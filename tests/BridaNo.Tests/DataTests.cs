@@ -81,6 +81,10 @@ namespace BridaNo.Tests
 			Assert.Equal(-1, data.NearestNeighbour(3.5f, 0f, 0f));
 			Assert.Equal(1165, data.TrilinearInterpolation(1.5f, 1.5f, 1.0f));
 			Assert.Equal(2200, data.TrilinearInterpolation(2f, 0f, 2f));
+			// past the last voxel of an edge, as near the box's far side: the nearest voxel
+			Assert.Equal(1210, data.TrilinearInterpolation(2.2f, 1f, 1f));
+			// no change of intensity: no direction and no length
+			Assert.Equal(new float[] { 0f, 0f, 0f, 0f }, Volumes.Read(3, 3, 3, (x, y, z) => 500).TrilinearInterpolationGradient(1.5f, 1.5f, 1.5f));
 		}
 
 		[Fact]

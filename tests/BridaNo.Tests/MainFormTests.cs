@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -40,6 +42,43 @@ namespace BridaNo.Tests
 				Assert.Equal(4095.0 / panelHist.Width, Config.scaleX);
 				Assert.Equal(255.0 / panelHist.Height, Config.scaleY);
 			}
+		}
+
+		[Fact]
+		public void WindowSlidersKeepMinBelowMaxUpToTheirEnds()
+		{
+			using (MainForm form = new MainForm())
+			{
+				Data data = (Data) typeof(MainForm).GetField("V", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+				Volumes.Read(data, 3, 3, 3, (x, y, z) => 1000);
+				// as File → Open Dataset paints the histogram
+				Call(form, "PaintHistogram", true);
+				TrackBar tbMin = Find<TrackBar>(form, "tbMin");
+				TrackBar tbMax = Find<TrackBar>(form, "tbMax");
+
+				// max dragged to 0 while min is 0
+				tbMax.Value = 0;
+				Call(form, "tbMax_Scroll", tbMax, EventArgs.Empty);
+				Assert.Equal(new[] { 0, 0 }, new[] { data.Histogram.Min, data.Histogram.Max });
+
+				// min dragged to 4095 while max is 4095
+				tbMax.Value = 4095;
+				tbMin.Value = 4095;
+				Call(form, "tbMin_Scroll", tbMin, EventArgs.Empty);
+				Assert.Equal(new[] { 4095, 4095 }, new[] { data.Histogram.Min, data.Histogram.Max });
+
+				// otherwise the other slider is pushed one step on
+				tbMin.Value = 2000;
+				Call(form, "tbMin_Scroll", tbMin, EventArgs.Empty);
+				tbMax.Value = 1500;
+				Call(form, "tbMax_Scroll", tbMax, EventArgs.Empty);
+				Assert.Equal(new[] { 1499, 1500 }, new[] { data.Histogram.Min, data.Histogram.Max });
+			}
+		}
+
+		private static void Call(MainForm form, string method, params object[] args)
+		{
+			typeof(MainForm).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, args);
 		}
 
 		[Fact]

@@ -79,6 +79,13 @@ namespace BridaNo.Tests
 
 			scene.Renderer.RenderType = 3;
 			Assert.Equal(c1000, scene.Center());
+
+			// back to front: the front layer below the window lets the back layer show
+			scene.Data.Histogram.Min = 2000;
+			scene.Data.Histogram.Max = 4095;
+			scene.Renderer.RenderType = 2;
+			byte back = scene.Data.TPList.GetColor(3000).R;
+			Assert.InRange(scene.Center().R, back - 1, back);
 		}
 
 		[Fact]
@@ -136,7 +143,8 @@ namespace BridaNo.Tests
 			scene.Material.Exponent = 1;
 			string unshaded = Image(scene);
 			scene.Light.Use = true;
-			scene.Light.Position = new Vector3(-2f, 0f, 3f);
+			// behind on the left: Phong reflects it towards the camera
+			scene.Light.Position = new Vector3(-3f, 0f, -3f);
 			scene.Renderer.ShadingType = 1;
 			string phong = Image(scene);
 			scene.Renderer.ShadingType = 0;
@@ -154,6 +162,15 @@ namespace BridaNo.Tests
 			for (int i = 0; i < all.Length; i++)
 				for (int j = i + 1; j < all.Length; j++)
 					Assert.True(all[i] != all[j], i + " " + j);
+
+			// the centre's ray runs along the light: the light's distance does not change it
+			Scene layers = Layers();
+			layers.Light.Use = true;
+			layers.Renderer.ShadingType = 2;
+			layers.Light.Position = new Vector3(0f, 0f, 3f);
+			Color near = layers.Center();
+			layers.Light.Position = new Vector3(0f, 0f, 9f);
+			Assert.Equal(near, layers.Center());
 		}
 
 		[Fact]

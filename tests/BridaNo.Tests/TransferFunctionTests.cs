@@ -26,6 +26,12 @@ namespace BridaNo.Tests
 			Assert.Equal(2000, tf.Remove(2001, 100).Intensity);
 			Assert.Equal(new[] { 0, 4095 }, tf.Intensities);
 
+			// a panel 410 pixels wide: a right click by the right end keeps the end point
+			Config.scaleX = 4095.0 / 410;
+			Assert.Equal(-1, tf.Remove(409, 255).Intensity);
+			Assert.Equal(-1, tf.Remove(408, 255).Intensity);
+			Assert.Equal(new[] { 0, 4095 }, tf.Intensities);
+
 			tf.Add(new TransferPoint(1000, Color.FromArgb(100, 0, 0, 0)));
 			tf.Reset();
 			Assert.Equal(new[] { 0, 4095 }, tf.Intensities);

@@ -16,6 +16,13 @@ namespace BridaNo.Tests
 	{
 		public static Data Read(int xDim, int yDim, int zDim, Func<int, int, int, int> value)
 		{
+			Data data = new Data();
+			Read(data, xDim, yDim, zDim, value);
+			return data;
+		}
+
+		public static void Read(Data data, int xDim, int yDim, int zDim, Func<int, int, int, int> value)
+		{
 			string file = Path.GetTempFileName();
 			using (BinaryWriter w = new BinaryWriter(File.Create(file)))
 			{
@@ -27,10 +34,8 @@ namespace BridaNo.Tests
 						for (int x = 0; x < xDim; x++)
 							w.Write((ushort) value(x, y, z));
 			}
-			Data data = new Data();
 			data.Read(file, new ProgressBar());
 			File.Delete(file);
-			return data;
 		}
 
 		/// <summary>

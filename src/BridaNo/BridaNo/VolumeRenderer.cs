@@ -587,7 +587,7 @@ namespace BridaNo
 					if(light.Use)  // using lighting 
 					{
 						light.Direction = temp.Origin - light.Position; 
-						light.Direction.Normalize();
+						light.direction.Normalize();
 						
 						Vector3 normal = new Vector3(voxel.Gradient[0], voxel.Gradient[1], voxel.Gradient[2]);
 						float[] colr = {r, g, b, alpha};
@@ -650,6 +650,10 @@ namespace BridaNo
 			{
 				temp.Origin = ray.Origin + t * ray.Direction;
 				Voxel voxel = volume.getVoxel(temp, interpolationType, useRegion);
+				if ((voxel.Intensity < data.Histogram.Min) || (voxel.Intensity > data.Histogram.Max))
+				{
+					continue;
+				}
 				alpha = voxel.VoxelColor.A / 255.0f;
 				
 				if (useRegion)
@@ -664,7 +668,7 @@ namespace BridaNo
 				if(light.Use) // using lighting 
 				{
 					light.Direction = temp.Origin - light.Position; 
-					light.Direction.Normalize();
+					light.direction.Normalize();
 						
 					Vector3 normal = new Vector3(voxel.Gradient[0], voxel.Gradient[1], voxel.Gradient[2]);
 					float[] colr = {r, g, b, alpha};

@@ -148,8 +148,8 @@ namespace bridaNo.CVD
             {
                 double x = rnd.NextDouble();
                 double y = rnd.NextDouble();
-                int randomX = (int)(rnd2.Next(recoloredImage.Width) * x);
-                int randomY = (int)(rnd2.Next(recoloredImage.Height) * y);
+                int randomX = (int)(recoloredImage.Width * x);
+                int randomY = (int)(recoloredImage.Height * y);
                 int randomPixelIndex = randomX + randomY * recoloredImage.Width;
 
                 Vector4 randomPixel = recoloredImageData[randomPixelIndex].ToVector4();

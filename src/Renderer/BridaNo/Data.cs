@@ -548,7 +548,7 @@ namespace BridaNo
             }
             else if (x == (this._xDim-1) || y == (this._yDim-1) || z == (this._zDim-1))
             {
-                this.NearestNeighbour(pos_x, pos_y, pos_z);
+                value = this.NearestNeighbour(pos_x, pos_y, pos_z);
             }
             else
             {
@@ -613,13 +613,16 @@ namespace BridaNo
                                               + retValue[1] * retValue[1]
                                               + retValue[2] * retValue[2]));
 
-                retValue[0] /= retValue[3];
-                retValue[1] /= retValue[3];
-                retValue[2] /= retValue[3];
+                if (retValue[3] != 0.0)
+                {
+                    retValue[0] /= retValue[3];
+                    retValue[1] /= retValue[3];
+                    retValue[2] /= retValue[3];
+                }
             }
             else if (x == (this._xDim-1) || y == (this._yDim-1) || z == (this._zDim-1))
             {
-                this.NearestNeighbourGradient(pos_x, pos_y, pos_z);
+                retValue = this.NearestNeighbourGradient(pos_x, pos_y, pos_z);
             }
             else
             {
