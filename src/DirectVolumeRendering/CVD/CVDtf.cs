@@ -140,7 +140,6 @@ namespace bridaNo.CVD
                 recoloredImageMaskModified[i] = new Rgba64(0.0f,0.0f,0.0f,1.0f);
 
             Random rnd = new Random();
-            Random rnd2 = new Random();
 
             //go through Nr randomly chosen pixels of the image and store their colors
             int j = 0;
