@@ -73,7 +73,7 @@ namespace BridaNo
 		private Material material;
 		private MenuItem mIPerspective;
 		private MenuItem mIOrthogonal;
-		private MenuItem mIBilinear;
+		private MenuItem mINearestNeighbour;
 		private MenuItem mITrilinear;
 		private MenuItem mIFirstHit;
 		private MenuItem mIF2B;
@@ -140,7 +140,7 @@ namespace BridaNo
 		private CheckBox cbDepthCueing;
 		private TextBox tbDepthFactor1;
 		private TextBox tbDepthFactor2;
-		private MenuItem mIWithOpacity;
+		private MenuItem mIOpacitySeparator;
 		private MenuItem mIOpacityFromTransferFunction;
 		private MenuItem mIAmbientDiffuse;
 		private ToolTip toolTip7;
@@ -216,7 +216,7 @@ namespace BridaNo
 			this.mIAverage = new System.Windows.Forms.MenuItem();
 			this.mIUnscaled = new System.Windows.Forms.MenuItem();
 			this.miFilter = new System.Windows.Forms.MenuItem();
-			this.mIBilinear = new System.Windows.Forms.MenuItem();
+			this.mINearestNeighbour = new System.Windows.Forms.MenuItem();
 			this.mITrilinear = new System.Windows.Forms.MenuItem();
 			this.mIViewing = new System.Windows.Forms.MenuItem();
 			this.mIPerspective = new System.Windows.Forms.MenuItem();
@@ -301,7 +301,7 @@ namespace BridaNo
 			this.cbDepthCueing = new System.Windows.Forms.CheckBox();
 			this.tbDepthFactor1 = new System.Windows.Forms.TextBox();
 			this.tbDepthFactor2 = new System.Windows.Forms.TextBox();
-			this.mIWithOpacity = new System.Windows.Forms.MenuItem();
+			this.mIOpacitySeparator = new System.Windows.Forms.MenuItem();
 			this.mIOpacityFromTransferFunction = new System.Windows.Forms.MenuItem();
 			this.toolTip7 = new System.Windows.Forms.ToolTip(this.components);
 			((System.ComponentModel.ISupportInitialize)(this.tbSlice)).BeginInit();
@@ -440,7 +440,7 @@ namespace BridaNo
 																					 this.mIMIP,
 																					 this.mIAverage,
 																					 this.mIOpacityFromTransferFunction,
-																					 this.mIWithOpacity,
+																					 this.mIOpacitySeparator,
 																					 this.mIUnscaled});
 			this.miRender.Text = "Ren&der Options";
 			// 
@@ -490,16 +490,16 @@ namespace BridaNo
 			// 
 			this.miFilter.Index = 3;
 			this.miFilter.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
-																					 this.mIBilinear,
+																					 this.mINearestNeighbour,
 																					 this.mITrilinear});
 			this.miFilter.Text = "Fil&ter Options";
 			// 
-			// mIBilinear
+			// mINearestNeighbour
 			// 
-			this.mIBilinear.Checked = true;
-			this.mIBilinear.Index = 0;
-			this.mIBilinear.Text = "Nearest Neighbour Interpolation ";
-			this.mIBilinear.Click += new System.EventHandler(this.mIBilinear_Click);
+			this.mINearestNeighbour.Checked = true;
+			this.mINearestNeighbour.Index = 0;
+			this.mINearestNeighbour.Text = "Nearest Neighbour Interpolation ";
+			this.mINearestNeighbour.Click += new System.EventHandler(this.mINearestNeighbour_Click);
 			// 
 			// mITrilinear
 			// 
@@ -1238,10 +1238,10 @@ namespace BridaNo
 			this.tbDepthFactor2.Text = "0";
 			this.tbDepthFactor2.TextChanged += new System.EventHandler(this.tbDepthFactor2_TextChanged);
 			// 
-			// mIWithOpacity
+			// mIOpacitySeparator
 			// 
-			this.mIWithOpacity.Index = 7;
-			this.mIWithOpacity.Text = "-";
+			this.mIOpacitySeparator.Index = 7;
+			this.mIOpacitySeparator.Text = "-";
 			// 
 			// mIOpacityFromTransferFunction
 			// 
@@ -2277,16 +2277,16 @@ namespace BridaNo
 			mIOrthogonal.Checked = true;
 		}
 		
-		private void mIBilinear_Click(object sender, System.EventArgs e)
+		private void mINearestNeighbour_Click(object sender, System.EventArgs e)
 		{
-			this.mIBilinear.Checked = true;
+			this.mINearestNeighbour.Checked = true;
 			this.mITrilinear.Checked = false;
 			volumeRenderer.InterpolationType = 0;
 		}
 		
 		private void mITrilinear_Click(object sender, System.EventArgs e)
 		{
-			this.mIBilinear.Checked = false;
+			this.mINearestNeighbour.Checked = false;
 			this.mITrilinear.Checked = true;
 			volumeRenderer.InterpolationType = 1;
 		}
