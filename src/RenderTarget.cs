@@ -119,11 +119,11 @@ namespace BridaNo
 		/// <param name="g">renderArea for the rendered image</param>
 		/// <param name="posx">position X where the image should be drawn</param>
 		/// <param name="posy">position Y where the image should be drawn</param>
-		/// <param name="wídth">width the image should have</param>
-		/// <param name="heigt">height the image should have</param>
-		public void DrawTarget(Graphics g, int posx, int posy, int wídth, int heigt) 
+		/// <param name="width">width the image should have</param>
+		/// <param name="height">height the image should have</param>
+		public void DrawTarget(Graphics g, int posx, int posy, int width, int height) 
 		{ 
-			g.DrawImage(Target, posx, posy, wídth, heigt);
+			g.DrawImage(Target, posx, posy, width, height);
 		}
 
 		/// <summary>
