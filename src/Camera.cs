@@ -98,10 +98,10 @@ namespace BridaNo
 		public void RotateCamera()
 		{
 
-			Matrix3 ora1 = Matrix3.Identity;
-			ora1.FromEulerAnglesXYZ(hDegree, vDegree, 0f);
-			position = initCamera * ora1;
-			upVector = initUpVector * ora1;
+			Matrix3 rotation = Matrix3.Identity;
+			rotation.FromEulerAnglesXYZ(hDegree, vDegree, 0f);
+			position = initCamera * rotation;
+			upVector = initUpVector * rotation;
 			upVector.Normalize();
 		}
 		public void computeNewPosition(){
