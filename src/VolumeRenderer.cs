@@ -209,7 +209,7 @@ namespace BridaNo
 		/// <summary>
 		/// Gets or sets the data used by the volume renderer.
 		/// </summary>
-		public Data DData
+		public Data Data
 		{
 			get
 			{
