@@ -209,7 +209,7 @@ namespace BridaNo
 		/// </summary>
 		/// <param name="N">normal vector of the surface</param>
 		/// <param name="cSurface">color of the object being shaded</param>
-		private float[] SpecularShading(Vector3 N, float[] cSurface)
+		private float[] SpecularBlinnShading(Vector3 N, float[] cSurface)
 		{
 			//L is light.Direction
 			//V is camera.NVector
@@ -360,7 +360,7 @@ namespace BridaNo
 			//and the specularshading
 			AmbientShading(cSurface);
 			DiffuseShading(N, cSurface);
-			SpecularShading(N, cSurface);
+			SpecularBlinnShading(N, cSurface);
 			
 			//sums up the ambientshading, the diffuseshading and 
 			//the specularshading with the color of the light source
@@ -384,7 +384,7 @@ namespace BridaNo
 			//and the specularshading
 			AmbientShading(cSurface);
 			DiffuseShading(N, cSurface);
-			SpecularShading(N, cSurface);
+			SpecularBlinnShading(N, cSurface);
 			
 			//sums up the ambientshading, the diffuseshading and 
 			//the specularshading with the color of the light source
