@@ -584,29 +584,29 @@ namespace BridaNo
                 float delta_z = pos_z - z;
 
 
-                retValue[0] = (float)(gradient_voxel_1[0] *
+                retValue[0] = gradient_voxel_1[0] *
                     (1 - delta_x) * (1 - delta_y) * (1 - delta_z) + gradient_voxel_2[0] * delta_x *
                     (1 - delta_y) * (1 - delta_z) + gradient_voxel_3[0] * (1 - delta_x) * delta_y *
                     (1 - delta_z) + gradient_voxel_4[0] * delta_x * delta_y * (1 - delta_z) +
                     gradient_voxel_5[0] * (1 - delta_x) * (1 - delta_y) * delta_z + gradient_voxel_6[0] * 
                     delta_x * (1 - delta_y) * delta_z + gradient_voxel_7[0] * (1 - delta_x) *
-                    delta_y * delta_z + gradient_voxel_8[0] * delta_x * delta_y * delta_z);
+                    delta_y * delta_z + gradient_voxel_8[0] * delta_x * delta_y * delta_z;
 
-                retValue[1] = (float)(gradient_voxel_1[1] *
+                retValue[1] = gradient_voxel_1[1] *
                     (1 - delta_x) * (1 - delta_y) * (1 - delta_z) + gradient_voxel_2[1] * delta_x *
                     (1 - delta_y) * (1 - delta_z) + gradient_voxel_3[1] * (1 - delta_x) * delta_y *
                     (1 - delta_z) + gradient_voxel_4[1] * delta_x * delta_y * (1 - delta_z) +
                     gradient_voxel_5[1] * (1 - delta_x) * (1 - delta_y) * delta_z + gradient_voxel_6[1] * 
                     delta_x * (1 - delta_y) * delta_z + gradient_voxel_7[1] * (1 - delta_x) *
-                    delta_y * delta_z + gradient_voxel_8[1] * delta_x * delta_y * delta_z);
+                    delta_y * delta_z + gradient_voxel_8[1] * delta_x * delta_y * delta_z;
 
-                retValue[2] = (float)(gradient_voxel_1[2] *
+                retValue[2] = gradient_voxel_1[2] *
                     (1 - delta_x) * (1 - delta_y) * (1 - delta_z) + gradient_voxel_2[2] * delta_x *
                     (1 - delta_y) * (1 - delta_z) + gradient_voxel_3[2] * (1 - delta_x) * delta_y *
                     (1 - delta_z) + gradient_voxel_4[2] * delta_x * delta_y * (1 - delta_z) +
                     gradient_voxel_5[2] * (1 - delta_x) * (1 - delta_y) * delta_z + gradient_voxel_6[2] * 
                     delta_x * (1 - delta_y) * delta_z + gradient_voxel_7[2] * (1 - delta_x) *
-                    delta_y * delta_z + gradient_voxel_8[2] * delta_x * delta_y * delta_z);
+                    delta_y * delta_z + gradient_voxel_8[2] * delta_x * delta_y * delta_z;
 
 
                 retValue[3] = (float)(Math.Sqrt(retValue[0] * retValue[0]

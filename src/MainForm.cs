@@ -1862,7 +1862,7 @@ namespace BridaNo
 					SelectedTP = V.TPList.Exists(e.X,panelHist.Height - e.Y);
 					if (SelectedTP.Intensity ==  -1) {
 						// create TransferPoint
-						int op = (int)Math.Round((double)((panelHist.Height - e.Y)*Config.scaleY));
+						int op = (int)Math.Round((panelHist.Height - e.Y)*Config.scaleY);
 						SelectedTP = new TransferPoint((int)Math.Round(e.X*Config.scaleX),Color.FromArgb(op,0,0,0));
 					}
 					mc.X = e.X;
@@ -1876,10 +1876,10 @@ namespace BridaNo
 			if (V.DatasetLoaded) {
 				mc.X = e.X;
 				mc.Y = e.Y;
-				float y = (float)(panelHist.Height - mc.Y) / (float)panelHist.Height;
+				float y = (float)(panelHist.Height - mc.Y) / panelHist.Height;
 				Color c;
 				int t, tp;
-				t = (int)Math.Round((double)(mc.X*Config.scaleX));
+				t = (int)Math.Round(mc.X*Config.scaleX);
 
 				if (e.Button == MouseButtons.Left) {
 					// check mc.X and mc.Y
@@ -1895,8 +1895,8 @@ namespace BridaNo
 					}
 
 					// create new TransferPoint
-					tp = (int)Math.Round((double)((panelHist.Height - mc.Y)*Config.scaleY));
-					c = Color.FromArgb(tp,(int)SelectedTP.Color.R,(int)SelectedTP.Color.G,(int)SelectedTP.Color.B);
+					tp = (int)Math.Round((panelHist.Height - mc.Y)*Config.scaleY);
+					c = Color.FromArgb(tp,SelectedTP.Color.R,SelectedTP.Color.G,SelectedTP.Color.B);
 					SelectedTP = new TransferPoint((int)Math.Round(mc.X*Config.scaleX),c,SelectedTP.CustomColor);
 					
 					// Add new TransferPoint to the List of TransferPoints
@@ -1916,8 +1916,8 @@ namespace BridaNo
 		{
 			if (V.DatasetLoaded) {
 				TransferPoint tp;
-				int x = (int)Math.Round((double)(mc.X*Config.scaleX));
-				int y = (int)Math.Round((double)((panelHist.Height - mc.Y)*Config.scaleY));
+				int x = (int)Math.Round(mc.X*Config.scaleX);
+				int y = (int)Math.Round((panelHist.Height - mc.Y)*Config.scaleY);
 				switch(e.Button) {
 					case MouseButtons.Left:
 						tp = V.TPList.Exists(mc.X,panelHist.Height - mc.Y);
@@ -1972,7 +1972,7 @@ namespace BridaNo
 			DialogResult result = colorDialog1.ShowDialog();
 			if (result == DialogResult.OK && SelectedTP.Intensity != -1) {
 				Color c = colorDialog1.Color;
-				SelectedTP.Color = Color.FromArgb((int)SelectedTP.Color.A,(int)c.R,(int)c.G,(int)c.B);
+				SelectedTP.Color = Color.FromArgb(SelectedTP.Color.A,c.R,c.G,c.B);
 				SelectedTP.CustomColor = true;
 				V.TPList[SelectedTP.Intensity] = SelectedTP;
 				FullRefresh();

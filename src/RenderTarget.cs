@@ -30,7 +30,7 @@ namespace BridaNo
 		public RenderTarget(int resW, int resH) { 
 			resolutionWidth = resW; 
 			resolutionHeight = resH; 
-			aspectRatio = (float)resW / (float)resH; 
+			aspectRatio = (float)resW / resH; 
 			backColor = Color.Black;
 			renderTarget = new Bitmap(resW, resH);
 			inUse = false;
@@ -100,7 +100,7 @@ namespace BridaNo
 		public void SetResolution(int resW, int resH) { 
 			resolutionWidth = resW; 
 			resolutionHeight = resH; 
-			aspectRatio = (float)resW / (float)resH; 
+			aspectRatio = (float)resW / resH; 
 			renderTarget = new Bitmap(resW, resH);
 		} 
 

@@ -276,9 +276,9 @@ namespace BridaNo
 
 					// zu interpolierende Farbwerte
 					double denominator = Math.Abs(customColors[i + 1] - customColors[i]);
-					double fR	= (double)(colorNext.R - colorLast.R) / denominator;
-					double fG	= (double)(colorNext.G - colorLast.G) / denominator;
-					double fB	= (double)(colorNext.B - colorLast.B) / denominator;
+					double fR	= (colorNext.R - colorLast.R) / denominator;
+					double fG	= (colorNext.G - colorLast.G) / denominator;
+					double fB	= (colorNext.B - colorLast.B) / denominator;
 
 		
 					for (int j = ccIndex; j < ccIndexNext; j++) 
@@ -334,19 +334,19 @@ namespace BridaNo
 				int min = intensitys[i];
 				int max = intensitys[i+1];
 
-				decimal deltax = (decimal)(max - min);
+				decimal deltax = max - min;
 
 				Color cmin = colors[i];
 				Color cmax = colors[i+1];
-				decimal deltaR = (decimal)(cmax.R-cmin.R) / deltax;
-				decimal deltaG = (decimal)(cmax.G-cmin.G) / deltax;
-				decimal deltaB = (decimal)(cmax.B-cmin.B) / deltax;
-				decimal deltaA = (decimal)(cmax.A-cmin.A) / deltax;
+				decimal deltaR = (cmax.R-cmin.R) / deltax;
+				decimal deltaG = (cmax.G-cmin.G) / deltax;
+				decimal deltaB = (cmax.B-cmin.B) / deltax;
+				decimal deltaA = (cmax.A-cmin.A) / deltax;
 
-				decimal vR = (decimal)cmin.R;
-				decimal vG = (decimal)cmin.G;
-				decimal vB = (decimal)cmin.B;
-				decimal vA = (decimal)cmin.A;
+				decimal vR = cmin.R;
+				decimal vG = cmin.G;
+				decimal vB = cmin.B;
+				decimal vA = cmin.A;
 				for (int j=min;j<max; j++)
 				{
 					lut[j] = Color.FromArgb(
