@@ -294,7 +294,7 @@ namespace BridaNo
                 slice = new Bitmap(width, height);
 
 
-                float[] grad = new float[3];
+                float[] grad;
                 int R = 0, G = 0, B = 0;
 
 

@@ -134,8 +134,7 @@ namespace BridaNo
 				gradient = data.TrilinearInterpolationGradient(iX, iY, iZ);
 			}
 
-			Color color = new Color();
-			color = data.TPList.GetColor(intensity);
+			Color color = data.TPList.GetColor(intensity);
 
 			float region = 0.0f;
 			if (useRegion)
