@@ -176,7 +176,7 @@ namespace BridaNo
 		/// <returns>gelöschten Transfer-Punkt</returns>
 		public TransferPoint Remove(int Intensity, int Opacity)
 		{
-			if (Intensity <= 2 || Math.Round(Intensity * Config.scaleX) + Math.Round(2 * Config.scaleX) >= 4095) 
+			if (Intensity <= 2 || Math.Round(Intensity * Config.scaleX) + Math.Round(2 * Config.scaleX) >= _MaxIntensity) 
 				return	new TransferPoint(-1, Color.Black);								
 
 			TransferPoint tp = Exists(Intensity, Opacity);
@@ -383,7 +383,7 @@ namespace BridaNo
 
 			// min max hard coded for dicom
 			TransferPoint tmin = new TransferPoint(0, Color.FromArgb(0, 0, 0, 0), true);
-			TransferPoint tmax = new TransferPoint(4095, Color.FromArgb(255, 255, 255, 255), true);
+			TransferPoint tmax = new TransferPoint(_MaxIntensity, Color.FromArgb(255, 255, 255, 255), true);
 
 			// Inital hinzufügen
 			_TransferPoints.Add(tmin.Intensity, tmin);
