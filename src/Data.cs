@@ -83,54 +83,59 @@ namespace BridaNo
         {
             FileStream fs = File.OpenRead(fileName);
             BinaryReader r = new BinaryReader(fs);
-            this._xDim = r.ReadUInt16();
-            this._yDim = r.ReadUInt16();
-            this._zDim = r.ReadUInt16();
-            volDim = this._xDim * this._yDim * this._zDim;
+            try
+            {
+                this._xDim = r.ReadUInt16();
+                this._yDim = r.ReadUInt16();
+                this._zDim = r.ReadUInt16();
+                volDim = this._xDim * this._yDim * this._zDim;
             
-            pb.Visible = true;
-            pb.Minimum = 0;
-            pb.Maximum = this.zDim;
-            //recreate histogram
-            h = new Histogram();
+                pb.Visible = true;
+                pb.Minimum = 0;
+                pb.Maximum = this.zDim;
+                //recreate histogram
+                h = new Histogram();
 
 
-            this.Volume = new ushort[_xDim, _yDim, _zDim];
-            Gradient = new float[_xDim, _yDim, _zDim, 4];
+                this.Volume = new ushort[_xDim, _yDim, _zDim];
+                Gradient = new float[_xDim, _yDim, _zDim, 4];
 
-            ushort temp;
+                ushort temp;
 
-            // NOTE: The Z-Dimension is the outermost loop, because the file stores the values
-            // slice by slice along the Z-Dimension
-            for (int k = 0; k < this._zDim;  k++)
-            {
-                for(int j = 0; j < this._yDim; j++)
+                // NOTE: The Z-Dimension is the outermost loop, because the file stores the values
+                // slice by slice along the Z-Dimension
+                for (int k = 0; k < this._zDim;  k++)
                 {
-                    for (int i = 0; i < this._xDim; i++)
+                    for(int j = 0; j < this._yDim; j++)
                     {
-                        temp = r.ReadUInt16();
-                        this.Volume[i,j,k] = temp;
-                        h.Inc(temp);
+                        for (int i = 0; i < this._xDim; i++)
+                        {
+                            temp = r.ReadUInt16();
+                            this.Volume[i,j,k] = temp;
+                            h.Inc(temp);
+                        }
+                    }
+                    pb.Value = k;
+                }
+
+                // gradients need all neighbours, so they are calculated once the whole volume is read
+                for (int k = 0; k < this._zDim; k++)
+                {
+                    for (int j = 0; j < this._yDim; j++)
+                    {
+                        for (int i = 0; i < this._xDim; i++)
+                        {
+                            this.CalcGradient(i, j, k);
+                        }
                     }
                 }
-                pb.Value = k;
-            }
 
-            // gradients need all neighbours, so they are calculated once the whole volume is read
-            for (int k = 0; k < this._zDim; k++)
+                pb.Visible = false;
+            }
+            finally
             {
-                for (int j = 0; j < this._yDim; j++)
-                {
-                    for (int i = 0; i < this._xDim; i++)
-                    {
-                        this.CalcGradient(i, j, k);
-                    }
-                }
+                r.Close();
             }
-
-            pb.Visible = false;
-
-            r.Close();
 
             _DatasetLoaded = true;
         }
@@ -667,19 +672,31 @@ namespace BridaNo
 
         public void SaveTransferPointList(string filename)
         {
-            Stream stream = File.OpenWrite(filename);
-            BinaryFormatter formatter = new
-            BinaryFormatter();
-            formatter.Serialize(stream, TPList);
-            stream.Close();
+            Stream stream = File.Create(filename);
+            try
+            {
+                BinaryFormatter formatter = new
+                BinaryFormatter();
+                formatter.Serialize(stream, TPList);
+            }
+            finally
+            {
+                stream.Close();
+            }
         }
 
         public void LoadTransferPointList(string filename)
         {
             FileStream stream = new FileStream(filename, FileMode.Open);
-            BinaryFormatter formatter = new BinaryFormatter();
-            tpList = formatter.Deserialize(stream) as TransferPointList;
-            stream.Close();
+            try
+            {
+                BinaryFormatter formatter = new BinaryFormatter();
+                tpList = formatter.Deserialize(stream) as TransferPointList;
+            }
+            finally
+            {
+                stream.Close();
+            }
         }
 	}
 }

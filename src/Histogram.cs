@@ -88,6 +88,8 @@ namespace BridaNo
             for (int i = 0; i < hist.Length; i++)
                 nhist.Add((int)(i / factor), hist[i]);
 
+            if (bm != null)
+                bm.Dispose();
             bm = new Bitmap(width, height);
             refactorY = height / (float)nhist.maxValue;
 

@@ -175,6 +175,12 @@ namespace BridaNo
 		{
 			if( disposing )
 			{
+				// a render still running stops after its row, before it posts to a form that is gone
+				if (renderThread != null && renderThread.IsAlive)
+				{
+					volumeRenderer.InUse = false;
+					renderThread.Join();
+				}
 				if (components != null) 
 				{
 					components.Dispose();
@@ -1389,6 +1395,7 @@ namespace BridaNo
 
 			if (!Plane.Equals("")) {
 				rbRad.Checked = rbTheta.Checked = rbPhi.Checked = false;
+				bm.Dispose();
 				if (sliceType == 0) {
 					PaintSlice(Plane);
 				} else if (sliceType == 1) {
@@ -1538,6 +1545,13 @@ namespace BridaNo
 		private void MainForm_Resize(object sender, System.EventArgs e)
 		{
 			this.RefreshHist = true;
+			if (this.dcDraw != null)
+			{
+				this.dcDraw.Dispose();
+				this.dcDraw3D.Dispose();
+				this.dcHist.Dispose();
+				this.dcColor.Dispose();
+			}
 			this.dcDraw = panelDraw.CreateGraphics();
 			this.dcDraw3D = panel3D.CreateGraphics();
 			this.dcHist = panelHist.CreateGraphics();
@@ -1570,8 +1584,8 @@ namespace BridaNo
 				V.Histogram.Min = tbMin.Value;
 				V.Histogram.Max = tbMax.Value;
 				PaintHistogram(false);
-				dcHist.DrawLine(new Pen(Color.Blue), x1, 0, x1, panelHist.Height);
-				dcHist.DrawLine(new Pen(Color.Red), x2, 0, x2, panelHist.Height);
+				dcHist.DrawLine(Pens.Blue, x1, 0, x1, panelHist.Height);
+				dcHist.DrawLine(Pens.Red, x2, 0, x2, panelHist.Height);
 				PaintSlice();
 			}
 		}
@@ -1591,8 +1605,8 @@ namespace BridaNo
 				V.Histogram.Min = tbMin.Value;
 				V.Histogram.Max = tbMax.Value;
 				PaintHistogram(false);
-				dcHist.DrawLine(new Pen(Color.Blue), x1, 0, x1, panelHist.Height);
-				dcHist.DrawLine(new Pen(Color.Red), x2, 0, x2, panelHist.Height);
+				dcHist.DrawLine(Pens.Blue, x1, 0, x1, panelHist.Height);
+				dcHist.DrawLine(Pens.Red, x2, 0, x2, panelHist.Height);
 				PaintSlice();
 			}
 			panelColor.Refresh();
@@ -2006,8 +2020,8 @@ namespace BridaNo
 				float x1 = tbMin.Value * panelHist.Width / 4095;
 				float x2 = tbMax.Value * panelHist.Width / 4095;
 		
-				dcHist.DrawLine(new Pen(Color.Blue), x1, 0, x1, panelHist.Height);
-				dcHist.DrawLine(new Pen(Color.Red), x2, 0, x2, panelHist.Height);
+				dcHist.DrawLine(Pens.Blue, x1, 0, x1, panelHist.Height);
+				dcHist.DrawLine(Pens.Red, x2, 0, x2, panelHist.Height);
 			}
 		}
 		private void MainForm_Paint(object sender, System.Windows.Forms.PaintEventArgs e)

@@ -101,6 +101,7 @@ namespace BridaNo
 			resolutionWidth = resW; 
 			resolutionHeight = resH; 
 			aspectRatio = (float)resW / resH; 
+			renderTarget.Dispose();
 			renderTarget = new Bitmap(resW, resH);
 		} 
 
@@ -145,7 +146,9 @@ namespace BridaNo
 
 		public object Clone()
 		{
-			return this;
+			RenderTarget clone = (RenderTarget) MemberwiseClone();
+			clone.renderTarget = (Bitmap) renderTarget.Clone();
+			return clone;
 		}
 		#endregion
  } 

@@ -96,9 +96,10 @@ namespace BridaNo
 			int x = (int) Math.Round(_Intensity / Config.scaleX);
 			// Opazitäts-Wert in Invert-Y-Koordinate umrechnen
 			int y = (int) Math.Round((255 - _Color.A) / Config.scaleY);
-			dc.DrawRectangle(new Pen(BorderColor), x-3, y-3, 5, 5);
-			SolidBrush brush = new SolidBrush(FillColor);
-			dc.FillRectangle(brush, x-2, y-2, 4, 4);
+			using (Pen pen = new Pen(BorderColor))
+				dc.DrawRectangle(pen, x-3, y-3, 5, 5);
+			using (SolidBrush brush = new SolidBrush(FillColor))
+				dc.FillRectangle(brush, x-2, y-2, 4, 4);
 		}
 
 		#endregion

@@ -204,7 +204,7 @@ namespace BridaNo
 		public void DrawTransferFunction(Graphics dcTF)
 		{
 			Point[] pt = CalcPoints();
-			dcTF.DrawLines(new Pen(Color.Green), pt);
+			dcTF.DrawLines(Pens.Green, pt);
 			
 			DrawTransferPoints(dcTF);
 		}
@@ -318,6 +318,7 @@ namespace BridaNo
 			cg.Positions = Positions;
 			lgb.InterpolationColors = cg;
 			dc.FillRectangle(lgb, rcLut);
+			lgb.Dispose();
 		}
 
 		/// <summary>
@@ -347,7 +348,7 @@ namespace BridaNo
 				decimal vG = cmin.G;
 				decimal vB = cmin.B;
 				decimal vA = cmin.A;
-				for (int j=min;j<max; j++)
+				for (int j=min;j<=max; j++)
 				{
 					lut[j] = Color.FromArgb(
 						(int)Math.Round(vA), (int)Math.Round(vR), 

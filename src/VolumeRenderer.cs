@@ -344,7 +344,7 @@ namespace BridaNo
 			pb.Maximum = renderTarget.Height;
 			});
 
-			for(int y=0; y<renderTarget.Height; y++) 
+			for(int y=0; y<renderTarget.Height && inUse; y++) 
 			{
 				ty = y*yy - h2;
 

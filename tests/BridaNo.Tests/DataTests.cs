@@ -1,4 +1,6 @@
 using System.Drawing;
+using System.IO;
+using System.Windows.Forms;
 using Xunit;
 
 namespace BridaNo.Tests
@@ -31,6 +33,13 @@ namespace BridaNo.Tests
 			Assert.Equal(Color.White.ToArgb(), bm.GetPixel(4000, 10).ToArgb());
 			Assert.Equal(Color.Black.ToArgb(), bm.GetPixel(4000, 11).ToArgb());
 			Assert.Equal(Color.White.ToArgb(), bm.GetPixel(50, 11).ToArgb());
+
+			// a file cut short: the read fails and lets go of the file
+			string file = Path.GetTempFileName();
+			File.WriteAllBytes(file, new byte[] { 2, 0, 2, 0, 2, 0, 7, 0 });
+			Assert.Throws<EndOfStreamException>(() => new Data().Read(file, new ProgressBar()));
+			File.WriteAllBytes(file, new byte[0]);
+			File.Delete(file);
 		}
 
 		// 100 a step along x, 10 along y, 1000 along z

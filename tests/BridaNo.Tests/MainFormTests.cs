@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -79,6 +80,39 @@ namespace BridaNo.Tests
 		private static void Call(MainForm form, string method, params object[] args)
 		{
 			typeof(MainForm).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, args);
+		}
+
+		private static object Field(MainForm form, string name)
+		{
+			return typeof(MainForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+		}
+
+		[Fact]
+		public void ClosingTheWindowStopsTheRenderStillRunning()
+		{
+			Thread render;
+			RenderTarget target;
+			using (MainForm form = new MainForm())
+			{
+				form.Show();
+				Data data = (Data) Field(form, "V");
+				Volumes.Read(data, 8, 8, 8, (x, y, z) => 500 * x);
+				Find<NumericUpDown>(form, "NUDWidth").Value = 1024;
+				Find<NumericUpDown>(form, "NUDHeight").Value = 1024;
+				// as File → Open Dataset starts the render
+				target = (RenderTarget) Field(form, "renderTarget");
+				((VolumeRenderer) Field(form, "volumeRenderer")).InitializeVolumeRenderer(data, (Camera) Field(form, "camera"),
+					target, (Light) Field(form, "light"), (Material) Field(form, "material"));
+				render = new Thread((ThreadStart) Delegate.CreateDelegate(typeof(ThreadStart), form,
+					typeof(MainForm).GetMethod("RenderVolume", BindingFlags.NonPublic | BindingFlags.Instance)));
+				typeof(MainForm).GetField("renderThread", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, render);
+				render.Start();
+				Thread.Sleep(200);
+				Assert.True(render.IsAlive);
+			}
+			Assert.False(render.IsAlive);
+			// stopped before the last row
+			Assert.Equal(0, target.Target.GetPixel(1023, 1023).A);
 		}
 
 		[Fact]

@@ -123,6 +123,12 @@ namespace BridaNo.Tests
 			for (int x = 0; x < 24; x++)
 				for (int y = 0; y < 10; y++)
 					Assert.Equal(255, bm.GetPixel(x, y).A);
+
+			// a copy of the image changes apart from it
+			RenderTarget copy = (RenderTarget) scene.Target.Clone();
+			copy.SetPixel(0, 0, Color.Red);
+			Assert.Equal(bm.GetPixel(0, 0), scene.Target.Target.GetPixel(0, 0));
+			Assert.Equal(Color.Red.ToArgb(), copy.Target.GetPixel(0, 0).ToArgb());
 		}
 
 		private static string Image(Scene scene)

@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using System.IO;
 using Xunit;
@@ -49,6 +50,7 @@ namespace BridaNo.Tests
 			Assert.Equal(Color.FromArgb(150, 192, 0, 0), tf.GetColor(1500));
 			Assert.Equal(Color.FromArgb(200, 255, 0, 0), tf.GetColor(2000));
 			Assert.Equal(Color.FromArgb(0, 0, 0, 0), tf.GetColor(0));
+			Assert.Equal(Color.FromArgb(255, 255, 255, 255), tf.GetColor(4095));
 		}
 
 		[Fact]
@@ -86,7 +88,9 @@ namespace BridaNo.Tests
 			data.TPList.Add(new TransferPoint(1000, Color.FromArgb(30, 0, 0, 0)));
 			data.TPList.Add(new TransferPoint(3000, Color.FromArgb(220, 0, 128, 255), true));
 			string file = Path.GetTempFileName();
+			File.WriteAllBytes(file, new byte[1000000]);
 			data.SaveTransferPointList(file);
+			Assert.True(new FileInfo(file).Length < 1000000);
 
 			Data loaded = new Data();
 			loaded.LoadTransferPointList(file);
@@ -94,6 +98,12 @@ namespace BridaNo.Tests
 			Assert.Equal(new[] { 0, 1000, 3000, 4095 }, loaded.TPList.Intensities);
 			for (int i = 0; i <= 4095; i++)
 				Assert.Equal(data.TPList.GetColor(i), loaded.TPList.GetColor(i));
+
+			// a file that holds no points: the load fails and lets go of the file
+			File.WriteAllBytes(file, new byte[] { 1, 2, 3 });
+			Assert.ThrowsAny<Exception>(() => loaded.LoadTransferPointList(file));
+			File.WriteAllBytes(file, new byte[0]);
+			File.Delete(file);
 		}
 	}
 }
