@@ -100,7 +100,7 @@ namespace bridaNo
             cvdCamera = new InteractiveCamera();
             cvdCamera.Initialize();
 
-            currentCvdView = (int)GameProperties.Instance.viewMode;
+            currentView = (int)GameProperties.Instance.viewMode;
             currentCvdView = (int)GameProperties.Instance.cvdViewMode;
 
             //set TF and Input
@@ -529,6 +529,8 @@ namespace bridaNo
                             saveScreenshot(cvdTarget, "cpweights" + i, "png");
                     }
 
+                    if (CVDshader.CVDTransferTexture != null)
+                        CVDshader.CVDTransferTexture.Dispose();
                     CVDshader.CVDTransferTexture = cvdtf.calculateCVDColors();
 
                     GameProperties.Instance.CVDTFOptimized = true;
@@ -879,9 +881,9 @@ namespace bridaNo
             if (debugOutput) Console.WriteLine("saving "+name);
             try
             {
-                if (!name.ElementAt(name.Length - 4).Equals('.'))
+                if (name.Length < 4 || !name.ElementAt(name.Length - 4).Equals('.'))
                     name += "." + ext;
-                using (Stream stream = File.OpenWrite(name))
+                using (Stream stream = File.Create(name))
                 {
                     switch (ext)
                     {
@@ -900,6 +902,7 @@ namespace bridaNo
             {
                 Console.WriteLine("Save Screenshot: ");
                 Console.WriteLine(e);
+                throw;
             }
         }
 

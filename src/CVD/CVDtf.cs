@@ -92,24 +92,24 @@ namespace bridaNo.CVD
                 if (name[name.Length - 4] != '.')
                     name += "." + ext;
 
-                System.IO.FileStream stream = File.OpenWrite(name);
-
-                switch (ext)
+                using (System.IO.FileStream stream = File.Create(name))
                 {
-                    case "png":
-                        texture.SaveAsPng(stream, texture.Width, texture.Height);
-                        break;
-                    case "jpg":
-                        texture.SaveAsJpeg(stream, texture.Width, texture.Height);
-                        break;
-                    default:
-                        if (name[name.Length - 4] == '.')
-                            name = name.Substring(0, name.Length - 4);
-                        name = name + ".png";
-                        texture.SaveAsPng(stream, texture.Width, texture.Height);
-                        break;
+                    switch (ext)
+                    {
+                        case "png":
+                            texture.SaveAsPng(stream, texture.Width, texture.Height);
+                            break;
+                        case "jpg":
+                            texture.SaveAsJpeg(stream, texture.Width, texture.Height);
+                            break;
+                        default:
+                            if (name[name.Length - 4] == '.')
+                                name = name.Substring(0, name.Length - 4);
+                            name = name + ".png";
+                            texture.SaveAsPng(stream, texture.Width, texture.Height);
+                            break;
+                    }
                 }
-                stream.Close();
             }
             catch (Exception e)
             {
@@ -141,9 +141,10 @@ namespace bridaNo.CVD
 
             Random rnd = new Random();
 
-            //go through Nr randomly chosen pixels of the image and store their colors
+            //go through Nr randomly chosen pixels of the image and store their colors; a dark image has none to choose
+            bool anyBright = recoloredImageData.Any(p => { Vector4 v = p.ToVector4(); return v.X > 0.2f || v.Y > 0.2f || v.Z > 0.2f; });
             int j = 0;
-            while (j < Nr)
+            while (anyBright && j < Nr)
             {
                 double x = rnd.NextDouble();
                 double y = rnd.NextDouble();
@@ -172,6 +173,7 @@ namespace bridaNo.CVD
                 saveScreenshot(recoloredImageMask, "recoloredImageMask", "png");
                 saveScreenshot(maskViewer, "selectedPixelsMask", "png");
             }
+            maskViewer.Dispose();
         }
 
         public Texture2D calculateCVDColors(){
@@ -229,7 +231,7 @@ namespace bridaNo.CVD
              ILArray<double> epsilon_xcvdG = ILMath.norm(erGcb, 2);
 
              ILArray<double> check4 = ILMath.multiply(C, xCVDB);
-             ILArray<double> erBcb = ILMath.abs(check4 - Y);
+             ILArray<double> erBcb = ILMath.abs(check4 - Z);
              ILArray<double> epsilon_xcvdB = ILMath.norm(erBcb, 2);
 
             //combine redundant computed control points with input ct
@@ -273,6 +275,8 @@ namespace bridaNo.CVD
                 colors[k] = new Color(0.0f, 0.0f, 0.0f, 0.0f);
             }
 
+            if (cvdTransferTexture != null)
+                cvdTransferTexture.Dispose();
             cvdTransferTexture = new Texture2D(graphics, 256, 1, false, SurfaceFormat.Color);
             cvdTransferTexture.SetData<Color>(colors);
             saveScreenshot(cvdTransferTexture, "CVDTF", "png");

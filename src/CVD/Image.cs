@@ -470,6 +470,8 @@ namespace bridaNo.CVD
             SetAngle();
             SetMatrix();
 
+            if (this.spriteBatch != null)
+                this.spriteBatch.Dispose();
             this.spriteBatch = new SpriteBatch(device);
 
             this.ConvertRGBtoLab(this.toSimulate);
@@ -496,6 +498,8 @@ namespace bridaNo.CVD
             SetAngle();
             SetMatrix();
 
+            if (this.spriteBatch != null)
+                this.spriteBatch.Dispose();
             this.spriteBatch = new SpriteBatch(device);
 
             this.ConvertRGBtoLab(this.referenceImageRGB);
@@ -550,6 +554,8 @@ namespace bridaNo.CVD
 
         private void ContrastLoss()
         {
+            if (noiseTexture != null)
+                noiseTexture.Dispose();
             noiseTexture = new Texture2D(device, width, height, true, SurfaceFormat.Color);
             SetNoiseTexture();
             InitContrastLoss_Shader();
@@ -742,10 +748,10 @@ namespace bridaNo.CVD
             Console.WriteLine("saving " + name);
             try
             {
-                if (!name.ElementAt(name.Length - 4).Equals("."))
+                if (!name.ElementAt(name.Length - 4).Equals('.'))
                     name = name + "." + ext;
 
-                using (FileStream titleStream = System.IO.File.OpenWrite(name))
+                using (FileStream titleStream = System.IO.File.Create(name))
                 {
                     switch (ext)
                     {
@@ -756,7 +762,7 @@ namespace bridaNo.CVD
                             texture.SaveAsJpeg(titleStream, texture.Width, texture.Height);
                             break;
                         default:
-                            if (name.ElementAt(name.Length - 4).Equals("."))
+                            if (name.ElementAt(name.Length - 4).Equals('.'))
                                 name = name.Substring(0, name.Length - 4);
                             name += ".png";
                             texture.SaveAsPng(titleStream, texture.Width, texture.Height);

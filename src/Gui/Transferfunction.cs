@@ -398,13 +398,12 @@ namespace bridaNo.Gui
                 densityIsoValues.Clear();
 
                 int max = GameProperties.Instance.countDensityValues.Max();
-                int min = GameProperties.Instance.countDensityValues.Min();
-                float amount = (float)Math.Log10(max - min);
+                float amount = (float)Math.Log10(max + 1);
                 for (int i = 0; i < GameProperties.Instance.distinctDensityValues.Length; ++i)
                 {
                     densityIsoValues.Add(
                         GameProperties.Instance.distinctDensityValues[i],
-                        (float)Math.Log10(GameProperties.Instance.countDensityValues[i]) / amount);
+                        (float)Math.Log10(GameProperties.Instance.countDensityValues[i] + 1) / amount);
                 }
             }
         }
