@@ -118,6 +118,14 @@ namespace bridaNo.CVD
 
             }
         }
+        /// <summary>
+        /// a pixel that can be chosen for the CVD colors: one channel above 0.2
+        /// </summary>
+        private static bool isBright(Vector4 pixel)
+        {
+            return pixel.X > 0.2f || pixel.Y > 0.2f || pixel.Z > 0.2f;
+        }
+
         public void selectRecoloredPixels()
         {
             //save image
@@ -142,7 +150,7 @@ namespace bridaNo.CVD
             Random rnd = new Random();
 
             //go through Nr randomly chosen pixels of the image and store their colors; a dark image has none to choose
-            bool anyBright = recoloredImageData.Any(p => { Vector4 v = p.ToVector4(); return v.X > 0.2f || v.Y > 0.2f || v.Z > 0.2f; });
+            bool anyBright = recoloredImageData.Any(p => isBright(p.ToVector4()));
             int j = 0;
             while (anyBright && j < Nr)
             {
@@ -154,7 +162,7 @@ namespace bridaNo.CVD
 
                 Vector4 randomPixel = recoloredImageData[randomPixelIndex].ToVector4();
 
-                if (randomPixel.X > 0.2f || randomPixel.Y > 0.2f || randomPixel.Z > 0.2f)
+                if (isBright(randomPixel))
                 {
                     selectedPixels[j] = new Point(randomX, randomY);
                     recoloredPixelsR.SetValue(randomPixel.X, j, 0);
