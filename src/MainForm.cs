@@ -1819,7 +1819,7 @@ namespace BridaNo
 			if (renderThread.ThreadState == ThreadState.Running) {
 				try
 				{
-					renderThread.Abort();
+					volumeRenderer.InUse = false;
 					renderThread.Join();
 					btStopRender.Enabled = false;
 					btRender.Enabled = true;
@@ -2097,7 +2097,7 @@ namespace BridaNo
 					else {
 						// stop Thread, when sliding position within 3D View frame
 						try {
-							renderThread.Abort();
+							volumeRenderer.InUse = false;
 							renderThread.Join();
 							try {
 								renderThread = new Thread(new ThreadStart(RenderVolume));
@@ -2184,7 +2184,7 @@ namespace BridaNo
 			else {
 				// stop Thread, when running
 				try {
-					renderThread.Abort();
+					volumeRenderer.InUse = false;
 					renderThread.Join();
 					try {
 						renderThread = new Thread(new ThreadStart(RenderVolume));

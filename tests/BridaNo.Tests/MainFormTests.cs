@@ -87,6 +87,25 @@ namespace BridaNo.Tests
 			return typeof(MainForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
 		}
 
+		// a 1024² render of a made volume, started as File → Open Dataset starts it, still running
+		private static Thread StartRender(MainForm form)
+		{
+			form.Show();
+			Data data = (Data) Field(form, "V");
+			Volumes.Read(data, 8, 8, 8, (x, y, z) => 500 * x);
+			Find<NumericUpDown>(form, "NUDWidth").Value = 1024;
+			Find<NumericUpDown>(form, "NUDHeight").Value = 1024;
+			((VolumeRenderer) Field(form, "volumeRenderer")).InitializeVolumeRenderer(data, (Camera) Field(form, "camera"),
+				(RenderTarget) Field(form, "renderTarget"), (Light) Field(form, "light"), (Material) Field(form, "material"));
+			Thread render = new Thread((ThreadStart) Delegate.CreateDelegate(typeof(ThreadStart), form,
+				typeof(MainForm).GetMethod("RenderVolume", BindingFlags.NonPublic | BindingFlags.Instance)));
+			typeof(MainForm).GetField("renderThread", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, render);
+			render.Start();
+			Thread.Sleep(200);
+			Assert.True(render.IsAlive);
+			return render;
+		}
+
 		[Fact]
 		public void ClosingTheWindowStopsTheRenderStillRunning()
 		{
@@ -94,25 +113,24 @@ namespace BridaNo.Tests
 			RenderTarget target;
 			using (MainForm form = new MainForm())
 			{
-				form.Show();
-				Data data = (Data) Field(form, "V");
-				Volumes.Read(data, 8, 8, 8, (x, y, z) => 500 * x);
-				Find<NumericUpDown>(form, "NUDWidth").Value = 1024;
-				Find<NumericUpDown>(form, "NUDHeight").Value = 1024;
-				// as File → Open Dataset starts the render
+				render = StartRender(form);
 				target = (RenderTarget) Field(form, "renderTarget");
-				((VolumeRenderer) Field(form, "volumeRenderer")).InitializeVolumeRenderer(data, (Camera) Field(form, "camera"),
-					target, (Light) Field(form, "light"), (Material) Field(form, "material"));
-				render = new Thread((ThreadStart) Delegate.CreateDelegate(typeof(ThreadStart), form,
-					typeof(MainForm).GetMethod("RenderVolume", BindingFlags.NonPublic | BindingFlags.Instance)));
-				typeof(MainForm).GetField("renderThread", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, render);
-				render.Start();
-				Thread.Sleep(200);
-				Assert.True(render.IsAlive);
 			}
 			Assert.False(render.IsAlive);
 			// stopped before the last row
 			Assert.Equal(0, target.Target.GetPixel(1023, 1023).A);
+		}
+
+		[Fact]
+		public void StopHaltsTheRenderBeforeItsLastRow()
+		{
+			using (MainForm form = new MainForm())
+			{
+				Thread render = StartRender(form);
+				Call(form, "btStopRender_Click", null, EventArgs.Empty);
+				Assert.False(render.IsAlive);
+				Assert.Equal(0, ((RenderTarget) Field(form, "renderTarget")).Target.GetPixel(1023, 1023).A);
+			}
 		}
 
 		[Fact]
