@@ -101,7 +101,6 @@ namespace BridaNo
 			resolutionWidth = resW; 
 			resolutionHeight = resH; 
 			aspectRatio = (float)resW / resH; 
-			renderTarget.Dispose();
 			renderTarget = new Bitmap(resW, resH);
 		} 
 
