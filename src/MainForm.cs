@@ -1323,6 +1323,12 @@ namespace BridaNo
 			
 			if (this.openFileDialog1.ShowDialog() == DialogResult.OK)
 			{
+				// a render still running stops after its row, before the new dataset is read
+				if (renderThread != null && renderThread.IsAlive)
+				{
+					volumeRenderer.InUse = false;
+					renderThread.Join();
+				}
 				// Deselect all Slice-View Option
 				this.rbXY.Enabled = this.rbXZ.Enabled = this.rbYZ.Enabled = false;
 				
